@@ -1,0 +1,849 @@
+using LordetixTechnologies;
+using LordetixTechnologies.BloggerDotCore;
+using LordetixTechnologies.BloggerDotCore.Interface;
+using LordetixTechnologies.BloggerDotCore.Service;
+using LordetixTechnologies.Extension;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Web;
+
+namespace Admin
+{
+    public class AdminTask : IAdmin
+    {
+        #region Instance Variables
+        IConfiguration Configuration;
+        IPostService _PostService;
+        ICommentServices _CommentServices;
+        PageService _PageService;
+        MailService _MailService;
+        TemplateService _TemplateService;
+        IWidgetService _WidgetService;
+        IFileService _FileService;
+        private int MaxCount
+        {
+            get => int.Parse(Configuration["MaxCount"].ToString());
+        }
+        public int TotalPost
+        {
+            get => _PostService.Get(x => x.Id > 0).Result.Count();
+        }
+
+        public int TotalPostDraft
+        {
+            get => _PostService.Get(x => x.Post.IsDraft.Equals(true)).Result.Count();
+        }
+
+        public int TotalPublishPost
+        {
+            get => _PostService.Get(x => x.Post.IsDraft.Equals(false)).Result.Count();
+        }
+
+        public int TotalPage
+        {
+            get => _PageService.Get(x => x.Id > 0).Result.Count();
+        }
+
+        public int TotalPageDraft
+        {
+            get => _PageService.Get(x => x.IsDraft.Equals(true)).Result.Count();
+        }
+
+        public int TotalPublishPage
+        {
+            get => _PageService.Get(x => x.IsDraft.Equals(false)).Result.Count();
+        }
+        #endregion
+
+        public AdminTask(IConfiguration configuration)
+        {
+            Configuration = configuration;
+            _PostService = new PostService(configuration);
+            _CommentServices = new CommentService(configuration);
+            _PageService = new PageService(configuration);
+            _MailService = new MailService(configuration);
+            _TemplateService = new TemplateService(configuration);
+            _WidgetService = new WidgetService(configuration);
+            _FileService = new FileService(configuration);
+        }
+
+
+        #region Us
+        private IEnumerable<ViewPost> GetPostValue(Func<Label, bool> func, int Count)
+        {
+            var viewPost = _PostService.Get().Result.Where(func);
+            viewPost = viewPost.Take(Count);
+
+            var v = from x in viewPost
+                    let Name = x.Name
+                    let updateIsDraft = x.Post.IsDraft == true ? "Draft" : "Publish"
+                    let message = HtmlStringExtension.StringLength(x.Post.Title, 30)
+                    select new ViewPost()
+                    {
+                        Title = x.Post.Title.Length < 110 ? x.Post.Title : HtmlStringExtension.StringLength(x.Post.Title, 110) + "....",
+                        TitleFirstLetter = x.Post.Title?.FirstOrDefault().ToString(),
+                        Name = Name,
+                        TitleLink = message,
+                        FormattedDate = x.Post.PostedDate.ToLongDateString(),
+                        PostId = x.Post.PostId,
+                        Type = updateIsDraft,
+                        Comments = _CommentServices.Get(x.Post.PostId).Result.Count()
+                    };
+
+            return v;
+        }
+        private IEnumerable<ViewPage> GetPageValue(Func<Page, bool> func, int Count)
+        {
+            var viewPage = _PageService.Get().Result.Where(func);
+            viewPage = viewPage.Take(Count).OrderByDescending(x => x.PageDate);
+
+            var v = from x in viewPage
+                    let formmatedDate = x.PageDate.ToLongDateString()
+                    let updateIsDraft = x.IsDraft == true ? "Draft" : "Publish"
+                    let message = HtmlStringExtension.StringLength(x.Title, 30)
+                    select new ViewPage()
+                    {
+                        PageName = x.Title,
+                        TitleLink = message,
+                        TitleFirstLetter = x.Title?.FirstOrDefault().ToString(),
+                        FormattedDate = formmatedDate,
+                        PageId = x.PageId,
+                        Type = updateIsDraft
+                    };
+
+            return v;
+        }
+        private IEnumerable<ViewComment> GetCommentValue(Func<Comment, bool> func, int Count)
+        {
+            var comment = _CommentServices.Get().Result.Where(func);
+            comment = comment.Take(Count).OrderByDescending(x => x.CommemtDate);
+
+            var v = from x in comment
+                    let formattedDate = x.CommemtDate.ToLongDateString()
+                    let message = HtmlStringExtension.StringLength(x.Post.Title, 30)
+                    select new ViewComment()
+                    {
+                        Name = x.Name,
+                        NameFirstLetter = x.Name?.FirstOrDefault().ToString(),
+                        FormattedDate = formattedDate,
+                        CommentId = x.CommentId,
+                        PostId = x.Post.PostId,
+                        PostTitle = x.Post.Title,
+                        Message = x.Content.Length > 150 ? HtmlStringExtension.StringLength(x.Content, 150) + "...." : x.Content,
+                        Content = x.Content,
+                        Label = GetPost(x.Post.PostId).Result.Name,
+                        TitleLink = message
+                    };
+
+            return v;
+        }
+
+        private IEnumerable<ViewMessage> GetMessageValue(Func<Mail, bool> func, int Count, MailStatus mailStatus)
+        {
+            var mails = _MailService.Get(mailStatus).Result.Where(func);
+            mails = mails.Take(Count).OrderByDescending(x => x.MessageDate);
+
+            var v = from x in mails
+                    select new ViewMessage()
+                    {
+                        FromName = x.FromName,
+                        Type = EmailService.GetMailStatus(mailStatus),
+                        Title = x.Subject,
+                        FormattedDate = x.MessageDate.ToLongDateString()
+                    };
+
+            return v;
+        }
+
+        #endregion
+
+        #region P
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPost>> ApplyLabel(IEnumerable<string> postId, string LabelName)
+        {
+            _PostService.UpdateLabelName(postId, LabelName).Wait();
+            IEnumerable<ViewPost> viewPosts = GetPostValue(x => x.Post.Id > 0, MaxCount); ;
+
+            return Task.FromResult(viewPosts);
+        }
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPost>> ApplyLabel(string postId, string LabelName)
+        {
+            IEnumerable<ViewPost> viewPosts = new List<ViewPost>();
+            _PostService.OnUpdate += (object sender, BlogEventArgs<Label> args) =>
+            {
+                viewPosts = GetPostValue(x => x.Post.Id > 0, MaxCount);
+            };
+
+            _PostService.UpdateLabelName(postId, LabelName).Wait();
+
+            return Task.FromResult(viewPosts);
+        }
+
+        private void DeleteFileFromServer(string HtmlContent)
+        {
+            if (!string.IsNullOrEmpty(HtmlContent))
+            {
+                IEnumerable<string>? links = HtmlDocument.CreateFromHtmlContent(HtmlContent).GetAllUrls();
+                
+                if (links != null)
+                {
+                    foreach (string? link in links)
+                    {
+                        FileInfo fileInfo = new FileInfo(link);
+                        var wwwpath = Path.Combine(Configuration.HostEnvironment.ContentRootPath, "wwwroot");
+                        string phypath = Path.Combine(wwwpath, fileInfo.Name);
+
+                        _FileService.DeleteFileFromUrl(phypath).Wait();
+                    }
+
+                }
+            }
+
+        }
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPost>> DeletePost(string postId)
+        {
+            IEnumerable<ViewPost> viewPosts = new List<ViewPost>();
+            _PostService.OnDelete += (object sender, BlogEventArgs<Label> args) =>
+            {
+                if (args.Value.Post != null)
+                {
+                    DeleteFileFromServer(args.Value.Post.Content);
+                }
+                viewPosts = GetPostValue(x => x.Post.Id > 0, MaxCount);
+            };
+
+            _PostService.Delete(postId).Wait();
+
+            return Task.FromResult(viewPosts);
+        }
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPost>> DeletePost(IEnumerable<string> postIds)
+        {
+            IEnumerable<ViewPost> viewPosts = new List<ViewPost>();
+            _PostService.OnDelete += (object sender, BlogEventArgs<Label> args) =>
+            {
+                if (args.Value.Post != null)
+                {
+                    DeleteFileFromServer(args.Value.Post.Content);
+                }
+                viewPosts = GetPostValue(x => x.Post.Id > 0, MaxCount);
+
+            };
+
+            _PostService.Delete(postIds).Wait();
+
+            return Task.FromResult(viewPosts);
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPost>> GetAllPost()
+        {
+            var value = GetPostValue(x => x.Post.Id > 0 && SecurityUtilities.VerifyHash<Label>(x, x.Post.SecurityStamp), MaxCount);
+
+            return Task.FromResult(value);
+        }
+        /// <summary>
+        ///  Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPost>> GetPostByDate(string date)
+        {
+            var dt = DateTime.Parse(date);
+            var postByDate = _PostService.Search(dt).Result;
+            var posts = from x in postByDate
+                        orderby x.Post.PostedDate descending
+                        select new ViewPost()
+                        {
+                            Title = x.Post.Title.Length < 120 ? x.Post.Title : HtmlStringExtension.StringLength(x.Post.Title, 120) + "....",
+                            TitleFirstLetter = x.Post.Title?.FirstOrDefault().ToString(),
+                            Name = x.Name,
+                            FormattedDate = x.Post.PostedDate.ToLongDateString(),
+                            PostId = x.Post.PostId,
+                            Type = x.Post.IsDraft == true ? "Draft" : "Publish",
+                            Comments = _CommentServices.Get(x.Post.PostId).Result.Count()
+                        };
+
+            return Task.FromResult(posts);
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPost>> GetPublishPost()
+        {
+            var value = GetPostValue(x=>x.Post.IsDraft.Equals(false), MaxCount);
+
+            return Task.FromResult(value);
+        }
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPost>> GetUnPublishPost()
+        {
+            var value = GetPostValue(x => x.Post.IsDraft.Equals(true), MaxCount);
+
+            return Task.FromResult(value);
+        }
+        
+        public Task PublishPost(string LableName, string Title, string Content, string Author)
+        {
+            var task = Task.CompletedTask;
+
+            _PostService.OnPublish += (object sender, BlogEventArgs<Label> args) =>
+            {
+                if ((bool)Configuration["Enable_Facebook_Page"])
+                {
+                    try
+                    {
+                        _PostService.PublishToFacebookPage(Configuration["FacebookPageId"].ToString(),
+                        Configuration["FacebookUserAccessToken"].ToString(), args.Value.Post.Title,
+                        HttpUtility.UrlPathEncode(Configuration["BlogAddress"]?.ToString() + HttpUtility.UrlEncode(LableName) + "/" + HttpUtility.UrlEncode(HtmlStringExtension.StringLength(args.Value.Post.Title, 30)) + "/" + args.Value.Post.PostId)).Wait();
+                    }
+                    catch (Exception ex)
+                    {
+                        _PostService.Delete(args.Value.Post.PostId).Wait();
+                        task = Task.FromException(ex);
+                    }
+                }
+            };
+
+            _PostService.Publish(LableName, Author, Title, Content).Wait();
+
+            return task;
+
+        }
+        public Task SavePost(string LableName, string Title, string Content, string Author)
+        {
+            _PostService.UnPublish(LableName, Author, Title, Content).Wait();
+
+            return Task.CompletedTask;
+        }
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPost>> UnPublishPost(string postId)
+        {
+            IEnumerable<ViewPost> viewPosts = new List<ViewPost>();
+            _PostService.OnUnPublish += (object sender, BlogEventArgs<Label> args) =>
+            {
+                viewPosts = GetPostValue(x => x.Post.Id > 0, MaxCount);
+            };
+
+            _PostService.UnPublish(postId).Wait();
+
+            return Task.FromResult(viewPosts);
+        }
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPost>> UnPublishPost(IEnumerable<string> postId)
+        {
+            IEnumerable<ViewPost> viewPosts = new List<ViewPost>();
+            _PostService.OnUnPublish += (object sender, BlogEventArgs<Label> args) =>
+            {
+                viewPosts = GetPostValue(x=>x.Post.Id > 0, MaxCount);
+            };
+
+            _PostService.UnPublish(postId).Wait();
+
+            return Task.FromResult(viewPosts);
+        }
+
+        public Task PublishPage(string PageName, string Content)
+        {
+            _PageService.Publish(PageName, Content).Wait();
+
+            return Task.CompletedTask;
+        }
+        public Task SavePage(string PageName, string Content)
+        {
+            _PageService.UnPublish(PageName, Content).Wait();
+
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPage>> GetPublishPage()
+        {
+            var viewPages = GetPageValue(x => x.IsDraft.Equals(false), MaxCount);
+
+            return Task.FromResult(viewPages);
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPage>> GetAllPage()
+        {
+            var viewPages = GetPageValue(x => x.Id > 0, MaxCount);
+
+            return Task.FromResult(viewPages);
+        }
+
+        /// <summary>
+        ///  Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPage>> GetUnPublishPage()
+        {
+            var viewPages = GetPageValue(x => x.IsDraft.Equals(true), MaxCount);
+
+            return Task.FromResult(viewPages);
+        }
+
+        /// <summary>
+        ///  Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPage>> GetPageByDate(string date)
+        {
+            var dt = DateTime.Parse(date);
+            var postByDate = _PageService.Search(date).Result;
+            var posts = from x in postByDate
+                        orderby x.PageDate descending
+                        select new ViewPage()
+                        {
+                            PageName = x.Title,
+                            TitleFirstLetter = x.Title?.FirstOrDefault().ToString(),
+                            FormattedDate = x.PageDate.ToLongDateString(),
+                            PageId = x.PageId,
+                            Type = x.IsDraft == true ? "Draft" : "Publish"
+                        };
+
+            return Task.FromResult(posts);
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPage>> DeletePage(string pageId)
+        {
+            IEnumerable<ViewPage> viewPages = new List<ViewPage>();
+            _PageService.OnDelete += (object sender, BlogEventArgs<Page> args) =>
+            {
+                if (args.Value != null)
+                {
+                    DeleteFileFromServer(args.Value.Content);
+                }
+                viewPages = GetPageValue(x => x.Id > 0, MaxCount);
+            };
+
+            _PageService.Delete(pageId).Wait();
+
+            return Task.FromResult(viewPages);
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPage>> DeletePage(IEnumerable<string> pageIds)
+        {
+            IEnumerable<ViewPage> viewPages = new List<ViewPage>();
+            _PageService.OnDelete += (object sender, BlogEventArgs<Page> args) =>
+            {
+                if (args.Value != null)
+                {
+                    DeleteFileFromServer(args.Value.Content);
+                }
+                viewPages = GetPageValue(x => x.Id > 0, MaxCount);
+            };
+
+            _PageService.Delete(pageIds).Wait();
+
+            return Task.FromResult(viewPages);
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPage>> UnPublishPage(string pageId)
+        {
+            IEnumerable<ViewPage> viewPages = new List<ViewPage>();
+            _PageService.OnUnPublish += (object sender, BlogEventArgs<Page> args) =>
+            {
+                viewPages = GetPageValue(x => x.Id > 0, MaxCount);
+            };
+
+            _PageService.Unpublish(pageId).Wait();
+
+            return Task.FromResult(viewPages); ;
+        }
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPage>> UnPublishPage(IEnumerable<string> pageId)
+        {
+            _PageService.Unpublish(pageId).Wait();
+            var value = GetPageValue(x => x.Id > 0, MaxCount);
+
+            return Task.FromResult(value);
+        }
+
+        public Task<Label> GetPost(string postId)
+        {
+            var result = _PostService.Get(postId).Result;
+
+            return Task.FromResult(result);
+        }
+        public Task UpdatePost(string PostId, string LabelName, string Title, string Content, string Author, bool isDraft)
+        {
+            _PostService.Update(PostId, LabelName, Title, Content, Author, isDraft).Wait();
+
+            return Task.CompletedTask;
+        }
+        public Task<Page> GetPage(string pageId)
+        {
+            var result = _PageService.Get(pageId).Result;
+
+            return Task.FromResult(result);
+        }
+        public Task UpdatePage(string PageId, string PageName, string Content, bool isDraft)
+        {
+            _PageService.Update(PageId, PageName, Content, isDraft).Wait();
+
+            return Task.CompletedTask;
+        }
+
+        #endregion
+
+        #region C
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewComment>> DeleteComment(IEnumerable<string> PostIds, IEnumerable<string> CommentIds)
+        {
+            var value = GetCommentValue(x => x.Id > 0, MaxCount);
+            _CommentServices.Delete(CommentIds, PostIds).Wait();
+
+            return Task.FromResult(value);
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewComment>> GetCommentByDate(string Date)
+        {
+            var dt = DateTime.Parse(Date);
+            var postByDate = _CommentServices.Search(dt).Result;
+            var posts = from x in postByDate
+                        select new ViewComment()
+                        {
+                            Name = x.Name,
+                            NameFirstLetter = x.Name?.FirstOrDefault().ToString(),
+                            FormattedDate = x.CommemtDate.ToLongDateString(),
+                            CommentId = x.CommentId,
+                            PostId = x.Post.PostId,
+                            PostTitle = x.Post.Title,
+                            Message = x.Post.Content.Length > 150 ? HtmlStringExtension.StringLength(x.Post.Content, 150) + "...." : x.Post.Content,
+                        };
+
+            return Task.FromResult(posts);
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewComment>> AddComment(string PostId, string Name, string Message)
+        {
+            IEnumerable<ViewComment> viewComments = new List<ViewComment>();
+            _CommentServices.OnPublish += (object sender, BlogEventArgs<Comment> args) =>
+            {
+                viewComments = GetCommentValue(x => x.Id > 0, MaxCount);
+            };
+
+            _CommentServices.Add(PostId, Name, Message).Wait();
+
+            return Task.FromResult(viewComments);
+        }
+
+        public Task SaveMessage(string To, string Subject, string Body)
+        {
+            _MailService.Save(To, Subject, Body).Wait();
+
+            return Task.CompletedTask;
+        }
+        public Task SendMessage(string To, string Subject, string Message, bool SubscribersEnable)
+        {
+            if (SubscribersEnable)
+            {
+                _MailService.Send(To, Subject, Message).Wait();
+                _MailService.SendSubscriber(Subject, Message).Wait();
+            }
+            else
+            {
+                _MailService.Send(To, Subject, Message).Wait();
+            }
+
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewMessage>> GetMessageByMailType(string mailType)
+        {
+            var msg = EmailService.GetMailStatus(mailType);
+            var messages = GetMessageValue(x => x.Id > 0, MaxCount, msg);
+
+            return Task.FromResult(messages);
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewMessage>> SearchMessageByDate(string Date, string MailType)
+        {
+            var msg = EmailService.GetMailStatus(MailType);
+            var dt = DateTime.Parse(Date);
+            var postByDate = _MailService.Search(dt, msg).Result;
+            var posts = from x in postByDate
+                        select new ViewMessage()
+                        {
+                            FromName = x.FromName,
+                            Type = EmailService.GetMailStatus(msg),
+                            Title = x.Subject,
+                            FormattedDate = x.MessageDate.ToLongDateString()
+                        };
+
+            return Task.FromResult(posts);
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewMessage>> GetMessage(MailStatus mailStatus)
+        {
+            var messages = GetMessageValue(x => x.Id > 0, MaxCount, mailStatus);
+
+            return Task.FromResult(messages);
+        }
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<Mail> GetMessage(MailStatus mailStatus, int index)
+        {
+            var mail = _MailService.Read(index, mailStatus).Result;
+
+            return Task.FromResult(mail);
+        }
+        public Task<Mail> GetMessage(string MailType, int index)
+        {
+            MailStatus msg = EmailService.GetMailStatus(MailType);
+            var mail = _MailService.Read(index, msg).Result;
+
+            return Task.FromResult(mail);
+        }
+        #endregion
+
+        #region T
+        public Task AddTemplate(string ZipFile)
+        {
+            _TemplateService.Add(ZipFile).Wait();
+
+            return Task.CompletedTask;
+        }
+        public Task AddTemplate(Stream ZipFilestream, string fileName)
+        {
+            _TemplateService.AddOperation(ZipFilestream, fileName).Wait();
+
+            return Task.CompletedTask;
+
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<Template>> GetThemes()
+        {
+            var value = _TemplateService.GetThemes().Result;
+
+            return Task.FromResult(value);
+        }
+
+        public Task<Template> GetTheme(string ThemeName, string FileName)
+        {
+            var value = _TemplateService.GetTheme(ThemeName, FileName).Result;
+
+            return Task.FromResult(value);
+        }
+        public Task<Template> GetTemplate(string FileName)
+        {
+            var value = _TemplateService.Get(FileName).Result;
+
+            return Task.FromResult(value);
+        }
+        public Task UpdateTemplate(string FileName, string Content)
+        {
+            _TemplateService.UpdateTemplate(FileName, Content).Wait();
+
+            return Task.CompletedTask;
+        }
+        public Task UpdateTheme(string FileName, string themeName, string Content)
+        {
+            _TemplateService.UpdateTheme(FileName, themeName, Content).Wait();
+
+            return Task.CompletedTask;
+        }
+        public Task DeleteTemplate(string Name)
+        {
+            _TemplateService.Delete(Name).Wait();
+
+            return Task.CompletedTask;
+        }
+        public Task ApplyTemplate(string Name)
+        {
+            _TemplateService.Apply(Name).Wait();
+
+            return Task.CompletedTask;
+        }
+        #endregion
+
+        #region W
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<Widget>> GetWidget()
+        {
+            var value = _WidgetService?.GetWidgets().Result;
+
+            return Task.FromResult(value);
+        }
+
+        public Task<Layout> GetLayout()
+        {
+            var value = _WidgetService.GetLayoutWidgets().Result;
+
+            return Task.FromResult(value);
+        }
+
+        public Task AddWidget(string parentTagName, string TagName, string WidgetName)
+        {
+            _WidgetService.AddWidget(parentTagName, TagName, WidgetName).Wait();
+
+            return Task.CompletedTask;
+        }
+        public Task RemoveWidget(string ParentTagName, int widgetIndex)
+        {
+            _WidgetService.RemoveWidget(ParentTagName, widgetIndex).Wait();
+
+            return Task.CompletedTask;
+        }
+        #endregion
+
+        #region CUR
+        /// <summary>
+        ///  Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewComment>> GetComments()
+        {
+            var value = GetCommentValue(x => x.Id != 0, MaxCount);
+
+            return Task.FromResult(value);
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPost>> GetPostByName(string Name)
+        {
+            var postByName = _PostService.Search(Name).Result;
+            var posts = from x in postByName
+                        select new ViewPost()
+                        {
+                            Title = x.Post.Title.Length < 120 ? x.Post.Title : HtmlStringExtension.StringLength(x.Post.Title, 120) + "....",
+                            TitleFirstLetter = x.Post.Title?.FirstOrDefault().ToString(),
+                            Name = x.Name,
+                            FormattedDate = x.Post.PostedDate.ToLongDateString(),
+                            PostId = x.Post.PostId,
+                            Type = x.Post.IsDraft == true ? "Draft" : "Publish",
+                            Comments = _CommentServices.Get(x.Post.PostId).Result.Count()
+                        };
+
+            return Task.FromResult(posts);
+        }
+
+        /// <summary>
+        /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
+        /// </summary>
+        public Task<IEnumerable<ViewPage>> GetPageByName(string PageName)
+        {
+            var pageByName = _PageService.Search(PageName).Result;
+            var pagesFound = from x in pageByName
+                             select new ViewPage()
+                             {
+                                 PageName = x.Title,
+                                 TitleFirstLetter = x.Title?.FirstOrDefault().ToString(),
+                                 FormattedDate = x.PageDate.ToLongDateString(),
+                                 PageId = x.PageId,
+                                 Type = x.IsDraft == true ? "Draft" : "Publish"
+                             };
+            return Task.FromResult(pagesFound);
+        }
+        #endregion
+
+        #region MEDIA
+        public Task AddMedia(Stream sourceStream, string fileNameWithExtension, long fileSize, FileMeta? fileMeta = null)
+        {
+            _FileService.CreateFile(sourceStream, fileNameWithExtension, fileSize, fileMeta).Wait();
+            return Task.CompletedTask;
+        }
+        public Task<string> AddMediaFileName(Stream sourceStream, string fileNameWithExtension, long fileSize, FileMeta? fileMeta = null)
+        {
+            var result = _FileService.CreateFileName(sourceStream, fileNameWithExtension, fileSize, fileMeta).Result;
+            return Task.FromResult(result);
+        }
+
+        public Task DeleteMedia(string Url)
+        {
+            _FileService.DeleteFileFromUrl(Url).Wait();
+
+            return Task.CompletedTask;
+        }
+        public Task DeleteMedia(IEnumerable<string> Urls)
+        {
+            _FileService.DeleteFilesFromUrl(Urls).Wait();
+
+            return Task.CompletedTask;
+        }
+
+        public Task<IEnumerable<FileModel>> GetFiles()
+        {
+            var value = _FileService.GetFiles().Result;
+            return Task.FromResult(value);
+        }
+
+        public Task<IEnumerable<FileModel>> GetFileByName(string Name, string Category)
+        {
+            var value = _FileService.GetFileByName(Name, Category).Result;
+            return Task.FromResult(value);
+        }
+
+        public Task<IEnumerable<FileModel>> GetFileByCategory(string Category)
+        {
+            var value = _FileService.GetFileByCategory(Category).Result;
+            return Task.FromResult(value);
+        }
+
+        public Task<IEnumerable<FileModel>> GetFileByDate(string Date)
+        {
+            var value = _FileService.GetFileByDate(Date).Result;
+            return Task.FromResult(value);
+        }
+        #endregion
+    }
+}
