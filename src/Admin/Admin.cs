@@ -1,4 +1,4 @@
-using PelvoNia.BloggerDotCore;
+using LordetixTechnologies.BloggerDotCore;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
