@@ -412,7 +412,7 @@ namespace Admin
         public Task<IEnumerable<ViewPage>> GetPageByDate(string date)
         {
             var dt = DateTime.Parse(date);
-            var postByDate = _PageService.Search(date).Result;
+            var postByDate = _PageService.Search(dt).Result;
             var posts = from x in postByDate
                         orderby x.PageDate descending
                         select new ViewPage()
@@ -548,7 +548,7 @@ namespace Admin
                             CommentId = x.CommentId,
                             PostId = x.Post.PostId,
                             PostTitle = x.Post.Title,
-                            Message = x.Post.Content.Length > 150 ? HtmlStringExtension.StringLength(x.Post.Content, 150) + "...." : x.Post.Content,
+                            Message = x.Content.Length > 150 ? HtmlStringExtension.StringLength(x.Content, 150) + "...." : x.Content,
                         };
 
             return Task.FromResult(posts);
