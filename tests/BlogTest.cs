@@ -27,5 +27,5 @@ public abstract class BlogTest : IDisposable
 
     protected string PageId(string name) => Admin.GetPageByName(name).Result.Single().PageId;
 
-    public void Dispose() => Directory.Delete(Root, true);
+    public virtual void Dispose() => Directory.Delete(Root, true);
 }
