@@ -4,12 +4,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Net.Http;
+using System.Text.Json;
 using System.Threading.Tasks;
 
 namespace LordetixTechnologies.BloggerDotCore.Service
 {
     public class PostService : IPostService
     {
+        readonly IConfiguration _Configuration;
         readonly BlogContext _Context;
 
         public event EventHandler<BlogEventArgs<Label>> OnPublish;
@@ -19,6 +22,7 @@ namespace LordetixTechnologies.BloggerDotCore.Service
 
         public PostService(IConfiguration configuration)
         {
+            _Configuration = configuration;
             _Context = new BlogContext(configuration);
         }
 
@@ -86,9 +90,21 @@ namespace LordetixTechnologies.BloggerDotCore.Service
             return Task.CompletedTask;
         }
 
+        /// <summary>
+        /// Asks the Graph API (FacebookGraphUrl) for the page's own token, then posts the message and link to the page's feed with it.
+        /// </summary>
         public Task PublishToFacebookPage(string pageId, string userAccessToken, string message, string link)
         {
-            throw new NotImplementedException();
+            var graphUrl = _Configuration["FacebookGraphUrl"].ToString();
+            using (var client = new HttpClient())
+            {
+                var page = client.Send(new HttpRequestMessage(HttpMethod.Get, $"{graphUrl}{pageId}?fields=access_token&access_token={Uri.EscapeDataString(userAccessToken)}")).EnsureSuccessStatusCode();
+                var pageAccessToken = JsonDocument.Parse(page.Content.ReadAsStream()).RootElement.GetProperty("access_token").GetString();
+                var fields = new Dictionary<string, string> { ["message"] = message, ["link"] = link, ["access_token"] = pageAccessToken };
+                client.Send(new HttpRequestMessage(HttpMethod.Post, $"{graphUrl}{pageId}/feed") { Content = new FormUrlEncodedContent(fields) }).EnsureSuccessStatusCode();
+            }
+
+            return Task.CompletedTask;
         }
 
         Task Add(string labelName, string author, string title, string content, bool isDraft, EventHandler<BlogEventArgs<Label>> handler)
