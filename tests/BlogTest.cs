@@ -1,5 +1,7 @@
 using LordetixTechnologies.BloggerDotCore;
 using Microsoft.Extensions.Hosting.Internal;
+using System.Net;
+using System.Net.Sockets;
 
 namespace Admin.Tests;
 
@@ -21,6 +23,15 @@ public abstract class BlogTest : IDisposable
             ["Enable_Facebook_Page"] = false
         };
         Admin = new AdminTask(Configuration);
+    }
+
+    protected static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
     }
 
     protected string PostId(string title) => Admin.GetPostByName(title).Result.Single().PostId;

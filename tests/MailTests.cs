@@ -1,6 +1,5 @@
 using LordetixTechnologies.BloggerDotCore;
 using System.Diagnostics;
-using System.Net;
 using System.Net.Sockets;
 
 namespace Admin.Tests;
@@ -15,10 +14,7 @@ public class MailTests : BlogTest
 
     public MailTests()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
+        var port = FreePort();
         _MailDir = Path.Combine(Root, "maildir");
         _Server = Process.Start("/usr/bin/python3", $"-m aiosmtpd -n -l 127.0.0.1:{port} -c aiosmtpd.handlers.Mailbox {_MailDir}");
         while (!Connects(port))
