@@ -19,6 +19,7 @@ public class MailTests : BlogTest
         _Server = Process.Start("/usr/bin/python3", $"-m aiosmtpd -n -l 127.0.0.1:{port} -c aiosmtpd.handlers.Mailbox {_MailDir}");
         while (!Connects(port))
         {
+            Assert.False(_Server.HasExited, "aiosmtpd did not start");
             Thread.Sleep(50);
         }
         Configuration["SmtpHost"] = "127.0.0.1";
@@ -39,7 +40,7 @@ public class MailTests : BlogTest
         }
     }
 
-    string[] Received() => Directory.Exists(Path.Combine(_MailDir, "new")) ? Directory.GetFiles(Path.Combine(_MailDir, "new")).Select(File.ReadAllText).ToArray() : [];
+    string[] Received() => Directory.GetFiles(Path.Combine(_MailDir, "new")).Select(File.ReadAllText).ToArray();
 
     public override void Dispose()
     {
