@@ -177,12 +177,14 @@ namespace Admin
         public Task<IEnumerable<ViewPost>> ApplyLabel(string postId, string LabelName)
         {
             IEnumerable<ViewPost> viewPosts = new List<ViewPost>();
-            _PostService.OnUpdate += (object sender, BlogEventArgs<Label> args) =>
+            EventHandler<BlogEventArgs<Label>> handler = (object sender, BlogEventArgs<Label> args) =>
             {
                 viewPosts = GetPostValue(x => x.Post.Id > 0, MaxCount);
             };
+            _PostService.OnUpdate += handler;
 
             _PostService.UpdateLabelName(postId, LabelName).Wait();
+            _PostService.OnUpdate -= handler;
 
             return Task.FromResult(viewPosts);
         }
@@ -214,7 +216,7 @@ namespace Admin
         public Task<IEnumerable<ViewPost>> DeletePost(string postId)
         {
             IEnumerable<ViewPost> viewPosts = new List<ViewPost>();
-            _PostService.OnDelete += (object sender, BlogEventArgs<Label> args) =>
+            EventHandler<BlogEventArgs<Label>> handler = (object sender, BlogEventArgs<Label> args) =>
             {
                 if (args.Value.Post != null)
                 {
@@ -222,8 +224,10 @@ namespace Admin
                 }
                 viewPosts = GetPostValue(x => x.Post.Id > 0, MaxCount);
             };
+            _PostService.OnDelete += handler;
 
             _PostService.Delete(postId).Wait();
+            _PostService.OnDelete -= handler;
 
             return Task.FromResult(viewPosts);
         }
@@ -233,7 +237,7 @@ namespace Admin
         public Task<IEnumerable<ViewPost>> DeletePost(IEnumerable<string> postIds)
         {
             IEnumerable<ViewPost> viewPosts = new List<ViewPost>();
-            _PostService.OnDelete += (object sender, BlogEventArgs<Label> args) =>
+            EventHandler<BlogEventArgs<Label>> handler = (object sender, BlogEventArgs<Label> args) =>
             {
                 if (args.Value.Post != null)
                 {
@@ -242,8 +246,10 @@ namespace Admin
                 viewPosts = GetPostValue(x => x.Post.Id > 0, MaxCount);
 
             };
+            _PostService.OnDelete += handler;
 
             _PostService.Delete(postIds).Wait();
+            _PostService.OnDelete -= handler;
 
             return Task.FromResult(viewPosts);
         }
@@ -303,7 +309,7 @@ namespace Admin
         {
             var task = Task.CompletedTask;
 
-            _PostService.OnPublish += (object sender, BlogEventArgs<Label> args) =>
+            EventHandler<BlogEventArgs<Label>> handler = (object sender, BlogEventArgs<Label> args) =>
             {
                 if ((bool)Configuration["Enable_Facebook_Page"])
                 {
@@ -320,8 +326,10 @@ namespace Admin
                     }
                 }
             };
+            _PostService.OnPublish += handler;
 
             _PostService.Publish(LableName, Author, Title, Content).Wait();
+            _PostService.OnPublish -= handler;
 
             return task;
 
@@ -338,12 +346,14 @@ namespace Admin
         public Task<IEnumerable<ViewPost>> UnPublishPost(string postId)
         {
             IEnumerable<ViewPost> viewPosts = new List<ViewPost>();
-            _PostService.OnUnPublish += (object sender, BlogEventArgs<Label> args) =>
+            EventHandler<BlogEventArgs<Label>> handler = (object sender, BlogEventArgs<Label> args) =>
             {
                 viewPosts = GetPostValue(x => x.Post.Id > 0, MaxCount);
             };
+            _PostService.OnUnPublish += handler;
 
             _PostService.UnPublish(postId).Wait();
+            _PostService.OnUnPublish -= handler;
 
             return Task.FromResult(viewPosts);
         }
@@ -353,12 +363,14 @@ namespace Admin
         public Task<IEnumerable<ViewPost>> UnPublishPost(IEnumerable<string> postId)
         {
             IEnumerable<ViewPost> viewPosts = new List<ViewPost>();
-            _PostService.OnUnPublish += (object sender, BlogEventArgs<Label> args) =>
+            EventHandler<BlogEventArgs<Label>> handler = (object sender, BlogEventArgs<Label> args) =>
             {
                 viewPosts = GetPostValue(x=>x.Post.Id > 0, MaxCount);
             };
+            _PostService.OnUnPublish += handler;
 
             _PostService.UnPublish(postId).Wait();
+            _PostService.OnUnPublish -= handler;
 
             return Task.FromResult(viewPosts);
         }
@@ -433,7 +445,7 @@ namespace Admin
         public Task<IEnumerable<ViewPage>> DeletePage(string pageId)
         {
             IEnumerable<ViewPage> viewPages = new List<ViewPage>();
-            _PageService.OnDelete += (object sender, BlogEventArgs<Page> args) =>
+            EventHandler<BlogEventArgs<Page>> handler = (object sender, BlogEventArgs<Page> args) =>
             {
                 if (args.Value != null)
                 {
@@ -441,8 +453,10 @@ namespace Admin
                 }
                 viewPages = GetPageValue(x => x.Id > 0, MaxCount);
             };
+            _PageService.OnDelete += handler;
 
             _PageService.Delete(pageId).Wait();
+            _PageService.OnDelete -= handler;
 
             return Task.FromResult(viewPages);
         }
@@ -453,7 +467,7 @@ namespace Admin
         public Task<IEnumerable<ViewPage>> DeletePage(IEnumerable<string> pageIds)
         {
             IEnumerable<ViewPage> viewPages = new List<ViewPage>();
-            _PageService.OnDelete += (object sender, BlogEventArgs<Page> args) =>
+            EventHandler<BlogEventArgs<Page>> handler = (object sender, BlogEventArgs<Page> args) =>
             {
                 if (args.Value != null)
                 {
@@ -461,8 +475,10 @@ namespace Admin
                 }
                 viewPages = GetPageValue(x => x.Id > 0, MaxCount);
             };
+            _PageService.OnDelete += handler;
 
             _PageService.Delete(pageIds).Wait();
+            _PageService.OnDelete -= handler;
 
             return Task.FromResult(viewPages);
         }
@@ -473,12 +489,14 @@ namespace Admin
         public Task<IEnumerable<ViewPage>> UnPublishPage(string pageId)
         {
             IEnumerable<ViewPage> viewPages = new List<ViewPage>();
-            _PageService.OnUnPublish += (object sender, BlogEventArgs<Page> args) =>
+            EventHandler<BlogEventArgs<Page>> handler = (object sender, BlogEventArgs<Page> args) =>
             {
                 viewPages = GetPageValue(x => x.Id > 0, MaxCount);
             };
+            _PageService.OnUnPublish += handler;
 
             _PageService.Unpublish(pageId).Wait();
+            _PageService.OnUnPublish -= handler;
 
             return Task.FromResult(viewPages); ;
         }
@@ -560,12 +578,14 @@ namespace Admin
         public Task<IEnumerable<ViewComment>> AddComment(string PostId, string Name, string Message)
         {
             IEnumerable<ViewComment> viewComments = new List<ViewComment>();
-            _CommentServices.OnPublish += (object sender, BlogEventArgs<Comment> args) =>
+            EventHandler<BlogEventArgs<Comment>> handler = (object sender, BlogEventArgs<Comment> args) =>
             {
                 viewComments = GetCommentValue(x => x.Id > 0, MaxCount);
             };
+            _CommentServices.OnPublish += handler;
 
             _CommentServices.Add(PostId, Name, Message).Wait();
+            _CommentServices.OnPublish -= handler;
 
             return Task.FromResult(viewComments);
         }

@@ -23,8 +23,9 @@ public class FacebookTests : BlogTest
     public void PublishPostReachesThePage()
     {
         Admin.PublishPost("News", "Opening", "<p>Open</p>", "Ann").Wait();
+        Admin.PublishPost("Events", "Party", "<p>Come</p>", "Ann").Wait();
 
-        Assert.Equal(("Opening", "http://blog.test/News/Opening/" + PostId("Opening")), _Graph.Feed.Single());
+        Assert.Equal(new[] { ("Opening", "http://blog.test/News/Opening/" + PostId("Opening")), ("Party", "http://blog.test/Events/Party/" + PostId("Party")) }, _Graph.Feed);
     }
 
     [Fact]
