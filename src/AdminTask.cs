@@ -98,7 +98,7 @@ namespace Admin
         private IEnumerable<ViewPage> GetPageValue(Func<Page, bool> func, int Count)
         {
             var viewPage = _PageService.Get().Result.Where(func);
-            viewPage = viewPage.Take(Count).OrderByDescending(x => x.PageDate);
+            viewPage = viewPage.OrderByDescending(x => x.PageDate).Take(Count);
 
             var v = from x in viewPage
                     let formmatedDate = x.PageDate.ToLongDateString()
@@ -119,7 +119,7 @@ namespace Admin
         private IEnumerable<ViewComment> GetCommentValue(Func<Comment, bool> func, int Count)
         {
             var comment = _CommentServices.Get().Result.Where(func);
-            comment = comment.Take(Count).OrderByDescending(x => x.CommemtDate);
+            comment = comment.OrderByDescending(x => x.CommemtDate).Take(Count);
 
             var v = from x in comment
                     let formattedDate = x.CommemtDate.ToLongDateString()
@@ -144,7 +144,7 @@ namespace Admin
         private IEnumerable<ViewMessage> GetMessageValue(Func<Mail, bool> func, int Count, MailStatus mailStatus)
         {
             var mails = _MailService.Get(mailStatus).Result.Where(func);
-            mails = mails.Take(Count).OrderByDescending(x => x.MessageDate);
+            mails = mails.OrderByDescending(x => x.MessageDate).Take(Count);
 
             var v = from x in mails
                     select new ViewMessage()

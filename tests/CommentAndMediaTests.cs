@@ -14,6 +14,8 @@ public class CommentAndMediaTests : BlogTest
         Assert.Equal(("Reader", "News", "Opening"), (comment.Name, comment.Label, comment.PostTitle));
         Admin.AddComment(postId, "Other", "Fine").Wait();
         Assert.Equal(2, Admin.GetComments().Result.Count());
+        Configuration["MaxCount"] = 1;
+        Assert.Equal("Other", Admin.GetComments().Result.Single().Name);
 
         var found = Admin.GetCommentByDate(DateTime.Today.ToString("yyyy-MM-dd")).Result.Single(x => x.Name == "Reader");
         Assert.Equal("Nice <b>post</b>", found.Message);

@@ -52,8 +52,10 @@ public class MailTests : BlogTest
     [Fact]
     public void SaveMessage()
     {
+        Admin.SaveMessage("reader@blog.test", "Sooner", "<p>Draft</p>").Wait();
         Admin.SaveMessage("reader@blog.test", "Later", "<p>Draft</p>").Wait();
 
+        Configuration["MaxCount"] = 1;
         Assert.Equal("Later", Admin.GetMessageByMailType("draft").Result.Single().Title);
         Assert.Empty(Admin.GetMessage(MailStatus.Sent).Result);
         Assert.Empty(Received());

@@ -26,6 +26,8 @@ public class PageTests : BlogTest
 
         Assert.Equal((3, 1, 2), (Admin.TotalPage, Admin.TotalPageDraft, Admin.TotalPublishPage));
         Assert.Equal(3, Admin.GetAllPage().Result.Count());
+        Configuration["MaxCount"] = 2;
+        Assert.Equal(new[] { "Contact", "Rules" }, Admin.GetAllPage().Result.Select(x => x.PageName));
         Assert.Equal(new[] { "About", "Rules" }, Admin.GetPublishPage().Result.Select(x => x.PageName).Order());
         Assert.Equal("Draft", Admin.GetUnPublishPage().Result.Single().Type);
     }
