@@ -203,7 +203,11 @@ namespace Admin
                         var wwwpath = Path.Combine(Configuration.HostEnvironment.ContentRootPath, "wwwroot");
                         string phypath = Path.Combine(wwwpath, fileInfo.Name);
 
-                        _FileService.DeleteFileFromUrl(phypath).Wait();
+                        // Only an uploaded file (its Url is "/" + its name) that no other post or page still links.
+                        if (link == "/" + fileInfo.Name && !_PostService.Get(x => x.Post.Content.Contains(link)).Result.Any() && !_PageService.Get(x => x.Content.Contains(link)).Result.Any())
+                        {
+                            _FileService.DeleteFileFromUrl(phypath).Wait();
+                        }
                     }
 
                 }

@@ -70,9 +70,10 @@ public class PostTests : BlogTest
     {
         Admin.AddMedia(new MemoryStream(new byte[] { 1 }), "a.png", 1).Wait();
         Admin.AddMedia(new MemoryStream(new byte[] { 2 }), "b.png", 1).Wait();
-        Admin.PublishPost("News", "One", "<img src=\"/a.png\">", "Ann").Wait();
+        Admin.AddMedia(new MemoryStream(new byte[] { 3 }), "logo.png", 1).Wait();
+        Admin.PublishPost("News", "One", "<img src=\"/a.png\"><img src=\"https://cdn.test/logo.png\">", "Ann").Wait();
         Admin.PublishPost("News", "Two", "<a href=\"/b.png\">b</a>", "Ann").Wait();
-        Admin.PublishPost("News", "Three", "<p>Text</p>", "Ann").Wait();
+        Admin.PublishPost("News", "Three", "<img src=\"/b.png\">", "Ann").Wait();
         Admin.PublishPost("News", "Four", "<p>Text</p>", "Ann").Wait();
         Admin.AddComment(PostId("One"), "Reader", "Nice").Wait();
 
@@ -80,7 +81,7 @@ public class PostTests : BlogTest
         Assert.False(File.Exists(Path.Combine(Root, "wwwroot", "a.png")));
         Assert.Empty(Admin.GetComments().Result);
         Assert.Equal(new[] { "Three", "Four" }, Admin.DeletePost(new[] { PostId("Two") }).Result.Select(x => x.Title));
-        Assert.Empty(Admin.GetFiles().Result);
+        Assert.Equal(new[] { "b.png", "logo.png" }, Admin.GetFiles().Result.Select(x => x.Name).Order());
         Assert.Equal(2, Admin.TotalPost);
 
         Assert.Equal(new[] { "Draft", "Publish" }, Admin.UnPublishPost(PostId("Three")).Result.Select(x => x.Type));
