@@ -29,6 +29,9 @@ public class CommentAndMediaTests : BlogTest
     {
         var webRoot = Path.Combine(Root, "wwwroot");
         Admin.AddMedia(new MemoryStream(new byte[] { 1, 2 }), "photo.jpg", 2, new FileMeta { Category = "images" }).Wait();
+        Admin.AddMedia(new MemoryStream(new byte[] { 4 }), Path.Combine(Root, "scan.png"), 1).Wait();
+        Assert.False(File.Exists(Path.Combine(Root, "scan.png")));
+        Admin.DeleteMedia("/scan.png").Wait();
         var name = Admin.AddMediaFileName(new MemoryStream(new byte[] { 3 }), "report.pdf", 1).Result;
 
         Assert.Equal(new byte[] { 1, 2 }, File.ReadAllBytes(Path.Combine(webRoot, "photo.jpg")));

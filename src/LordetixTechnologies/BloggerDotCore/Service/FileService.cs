@@ -26,6 +26,8 @@ namespace LordetixTechnologies.BloggerDotCore.Service
 
         public Task CreateFile(Stream sourceStream, string fileNameWithExtension, long fileSize, FileMeta fileMeta = null)
         {
+            // A file lands in wwwroot/ under its own name, whatever folder the given name holds.
+            fileNameWithExtension = Path.GetFileName(fileNameWithExtension);
             using (var file = File.Create(Path.Combine(_WebRoot, fileNameWithExtension)))
             {
                 sourceStream.CopyTo(file);
