@@ -499,7 +499,7 @@ namespace Admin
             };
             _PageService.OnUnPublish += handler;
 
-            _PageService.Unpublish(pageId).Wait();
+            _PageService.UnPublish(pageId).Wait();
             _PageService.OnUnPublish -= handler;
 
             return Task.FromResult(viewPages); ;
@@ -509,7 +509,7 @@ namespace Admin
         /// </summary>
         public Task<IEnumerable<ViewPage>> UnPublishPage(IEnumerable<string> pageId)
         {
-            _PageService.Unpublish(pageId).Wait();
+            _PageService.UnPublish(pageId).Wait();
             var value = GetPageValue(x => x.Id > 0, MaxCount);
 
             return Task.FromResult(value);

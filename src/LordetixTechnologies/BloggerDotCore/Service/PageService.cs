@@ -34,9 +34,9 @@ namespace LordetixTechnologies.BloggerDotCore.Service
 
         public Task UnPublish(string title, string content) => Add(title, content, true);
 
-        public Task Unpublish(string pageId) => Unpublish(new[] { pageId });
+        public Task UnPublish(string pageId) => UnPublish(new[] { pageId });
 
-        public Task Unpublish(IEnumerable<string> pageIds)
+        public Task UnPublish(IEnumerable<string> pageIds)
         {
             var pages = Tracked(pageIds);
             pages.ForEach(x => x.IsDraft = true);
