@@ -74,71 +74,63 @@ namespace Admin
         #region Us
         private IEnumerable<ViewPost> GetPostValue(Func<Label, bool> func, int Count)
         {
-            var viewPost = _PostService.Get().Result.Where(func);
-            viewPost = viewPost.Take(Count);
+            var labels = _PostService.Get().Result.Where(func);
+            labels = labels.Take(Count);
 
-            var v = from x in viewPost
-                    let Name = x.Name
-                    let updateIsDraft = x.Post.IsDraft == true ? "Draft" : "Publish"
-                    let message = HtmlStringExtension.StringLength(x.Post.Title, 30)
+            var viewPosts = from x in labels
                     select new ViewPost()
                     {
                         Title = x.Post.Title.Length < 110 ? x.Post.Title : HtmlStringExtension.StringLength(x.Post.Title, 110) + "....",
                         TitleFirstLetter = x.Post.Title?.FirstOrDefault().ToString(),
-                        Name = Name,
-                        TitleLink = message,
+                        Name = x.Name,
+                        TitleLink = HtmlStringExtension.StringLength(x.Post.Title, 30),
                         FormattedDate = x.Post.PostedDate.ToLongDateString(),
                         PostId = x.Post.PostId,
-                        Type = updateIsDraft,
+                        Type = x.Post.IsDraft == true ? "Draft" : "Publish",
                         Comments = _CommentServices.Get(x.Post.PostId).Result.Count()
                     };
 
-            return v;
+            return viewPosts;
         }
         private IEnumerable<ViewPage> GetPageValue(Func<Page, bool> func, int Count)
         {
-            var viewPage = _PageService.Get().Result.Where(func);
-            viewPage = viewPage.OrderByDescending(x => x.PageDate).Take(Count);
+            var pages = _PageService.Get().Result.Where(func);
+            pages = pages.OrderByDescending(x => x.PageDate).Take(Count);
 
-            var v = from x in viewPage
-                    let formmatedDate = x.PageDate.ToLongDateString()
-                    let updateIsDraft = x.IsDraft == true ? "Draft" : "Publish"
-                    let message = HtmlStringExtension.StringLength(x.Title, 30)
+            var viewPages = from x in pages
                     select new ViewPage()
                     {
                         PageName = x.Title,
-                        TitleLink = message,
+                        TitleLink = HtmlStringExtension.StringLength(x.Title, 30),
                         TitleFirstLetter = x.Title?.FirstOrDefault().ToString(),
-                        FormattedDate = formmatedDate,
+                        FormattedDate = x.PageDate.ToLongDateString(),
                         PageId = x.PageId,
-                        Type = updateIsDraft
+                        Type = x.IsDraft == true ? "Draft" : "Publish"
                     };
 
-            return v;
+            return viewPages;
         }
         private IEnumerable<ViewComment> GetCommentValue(Func<Comment, bool> func, int Count)
         {
-            var comment = _CommentServices.Get().Result.Where(func);
-            comment = comment.OrderByDescending(x => x.CommemtDate).Take(Count);
+            var comments = _CommentServices.Get().Result.Where(func);
+            comments = comments.OrderByDescending(x => x.CommemtDate).Take(Count);
 
-            var v = from x in comment
-                    let formattedDate = x.CommemtDate.ToLongDateString()
-                    let message = HtmlStringExtension.StringLength(x.Post.Title, 30)
+            var viewComments = from x in comments
                     select new ViewComment()
                     {
                         Name = x.Name,
                         NameFirstLetter = x.Name?.FirstOrDefault().ToString(),
-                        FormattedDate = formattedDate,
+                        FormattedDate = x.CommemtDate.ToLongDateString(),
                         CommentId = x.CommentId,
                         PostId = x.Post.PostId,
                         PostTitle = x.Post.Title,
                         Message = x.Content.Length > 150 ? HtmlStringExtension.StringLength(x.Content, 150) + "...." : x.Content,
                         Content = x.Content,
                         Label = GetPost(x.Post.PostId).Result.Name,
-                        TitleLink = message
+                        TitleLink = HtmlStringExtension.StringLength(x.Post.Title, 30)
                     };
 
-            return v;
+            return viewComments;
         }
 
         private IEnumerable<ViewMessage> GetMessageValue(Func<Mail, bool> func, int Count, MailStatus mailStatus)
@@ -146,7 +138,7 @@ namespace Admin
             var mails = _MailService.Get(mailStatus).Result.Where(func);
             mails = mails.OrderByDescending(x => x.MessageDate).Take(Count);
 
-            var v = from x in mails
+            var viewMessages = from x in mails
                     select new ViewMessage()
                     {
                         FromName = x.FromName,
@@ -155,7 +147,7 @@ namespace Admin
                         FormattedDate = x.MessageDate.ToLongDateString()
                     };
 
-            return v;
+            return viewMessages;
         }
 
         #endregion
@@ -428,8 +420,8 @@ namespace Admin
         public Task<IEnumerable<ViewPage>> GetPageByDate(string date)
         {
             var dt = DateTime.Parse(date);
-            var postByDate = _PageService.Search(dt).Result;
-            var posts = from x in postByDate
+            var pageByDate = _PageService.Search(dt).Result;
+            var pages = from x in pageByDate
                         orderby x.PageDate descending
                         select new ViewPage()
                         {
@@ -440,7 +432,7 @@ namespace Admin
                             Type = x.IsDraft == true ? "Draft" : "Publish"
                         };
 
-            return Task.FromResult(posts);
+            return Task.FromResult(pages);
         }
 
         /// <summary>
@@ -560,8 +552,8 @@ namespace Admin
         public Task<IEnumerable<ViewComment>> GetCommentByDate(string Date)
         {
             var dt = DateTime.Parse(Date);
-            var postByDate = _CommentServices.Search(dt).Result;
-            var posts = from x in postByDate
+            var commentByDate = _CommentServices.Search(dt).Result;
+            var comments = from x in commentByDate
                         select new ViewComment()
                         {
                             Name = x.Name,
@@ -573,7 +565,7 @@ namespace Admin
                             Message = x.Content.Length > 150 ? HtmlStringExtension.StringLength(x.Content, 150) + "...." : x.Content,
                         };
 
-            return Task.FromResult(posts);
+            return Task.FromResult(comments);
         }
 
         /// <summary>
@@ -620,8 +612,8 @@ namespace Admin
         /// </summary>
         public Task<IEnumerable<ViewMessage>> GetMessageByMailType(string mailType)
         {
-            var msg = EmailService.GetMailStatus(mailType);
-            var messages = GetMessageValue(x => x.Id > 0, MaxCount, msg);
+            var mailStatus = EmailService.GetMailStatus(mailType);
+            var messages = GetMessageValue(x => x.Id > 0, MaxCount, mailStatus);
 
             return Task.FromResult(messages);
         }
@@ -631,19 +623,19 @@ namespace Admin
         /// </summary>
         public Task<IEnumerable<ViewMessage>> SearchMessageByDate(string Date, string MailType)
         {
-            var msg = EmailService.GetMailStatus(MailType);
+            var mailStatus = EmailService.GetMailStatus(MailType);
             var dt = DateTime.Parse(Date);
-            var postByDate = _MailService.Search(dt, msg).Result;
-            var posts = from x in postByDate
+            var mailByDate = _MailService.Search(dt, mailStatus).Result;
+            var messages = from x in mailByDate
                         select new ViewMessage()
                         {
                             FromName = x.FromName,
-                            Type = EmailService.GetMailStatus(msg),
+                            Type = EmailService.GetMailStatus(mailStatus),
                             Title = x.Subject,
                             FormattedDate = x.MessageDate.ToLongDateString()
                         };
 
-            return Task.FromResult(posts);
+            return Task.FromResult(messages);
         }
 
         /// <summary>
@@ -666,8 +658,8 @@ namespace Admin
         }
         public Task<Mail> GetMessage(string MailType, int index)
         {
-            MailStatus msg = EmailService.GetMailStatus(MailType);
-            var mail = _MailService.Read(index, msg).Result;
+            MailStatus mailStatus = EmailService.GetMailStatus(MailType);
+            var mail = _MailService.Read(index, mailStatus).Result;
 
             return Task.FromResult(mail);
         }
