@@ -159,7 +159,7 @@ namespace Admin
         public Task<IEnumerable<ViewPost>> ApplyLabel(IEnumerable<string> postId, string LabelName)
         {
             _PostService.UpdateLabelName(postId, LabelName).Wait();
-            IEnumerable<ViewPost> viewPosts = GetPostValue(x => x.Post.Id > 0, MaxCount); ;
+            IEnumerable<ViewPost> viewPosts = GetPostValue(x => x.Post.Id > 0, MaxCount);
 
             return Task.FromResult(viewPosts);
         }
@@ -494,7 +494,7 @@ namespace Admin
             _PageService.UnPublish(pageId).Wait();
             _PageService.OnUnPublish -= handler;
 
-            return Task.FromResult(viewPages); ;
+            return Task.FromResult(viewPages);
         }
         /// <summary>
         /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
