@@ -71,7 +71,7 @@ namespace Admin
         }
 
 
-        #region Us
+        #region Views
         private IEnumerable<ViewPost> GetPostValue(Func<Label, bool> func, int Count)
         {
             var labels = _PostService.Get().Result.Where(func);
@@ -152,7 +152,7 @@ namespace Admin
 
         #endregion
 
-        #region P
+        #region Posts and Pages
         /// <summary>
         /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
         /// </summary>
@@ -534,7 +534,7 @@ namespace Admin
 
         #endregion
 
-        #region C
+        #region Comments and Messages
         /// <summary>
         /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
         /// </summary>
@@ -665,7 +665,7 @@ namespace Admin
         }
         #endregion
 
-        #region T
+        #region Templates
         public Task AddTemplate(string ZipFile)
         {
             _TemplateService.Add(ZipFile).Wait();
@@ -728,7 +728,7 @@ namespace Admin
         }
         #endregion
 
-        #region W
+        #region Widgets
 
         /// <summary>
         /// Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
@@ -761,7 +761,7 @@ namespace Admin
         }
         #endregion
 
-        #region CUR
+        #region Comments and Search
         /// <summary>
         ///  Reduced Load - not all data are reloadable. Only data that have been updated are reloadable.
         /// </summary>
