@@ -672,9 +672,9 @@ namespace Admin
 
             return Task.CompletedTask;
         }
-        public Task AddTemplate(Stream ZipFilestream, string fileName)
+        public Task AddTemplate(Stream zipFileStream, string fileName)
         {
-            _TemplateService.AddOperation(ZipFilestream, fileName).Wait();
+            _TemplateService.AddOperation(zipFileStream, fileName).Wait();
 
             return Task.CompletedTask;
 
